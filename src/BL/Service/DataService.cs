@@ -10,7 +10,6 @@ using EtiqPro.BL.Interface;
 using EtiqPro.Common;
 using EtiqPro.Common.Business;
 using EtiqPro.Common.Dto;
-using EtiqPro.Common.Db;
 using EtiqPro.DAL;
 
 

@@ -1,4 +1,3 @@
-using EtiqPro.Common.Db;
 using EtiqPro.BL.Interface;
 using EtiqPro.Common;
 using EtiqPro.Common.Dto;

@@ -1,5 +1,4 @@
 using EtiqPro.Common.Dto;
-using EtiqPro.Common.Model;
 using EtiqPro.Properties;
 using System;
 using System.Deployment.Application;

@@ -1,4 +1,3 @@
-using EtiqPro.Common.DataTier;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
