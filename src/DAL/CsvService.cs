@@ -55,10 +55,10 @@ namespace EtiqPro.DAL
                 // not added as a data row.
                 if (bEntete)
                 {
-                    iColumnNumber = csvReader.Parser.FieldCount;
-                    if (csvReader.FieldHeaders != null)
+                    iColumnNumber = csvReader.Context.Record.Length;
+                    if (_config.ColumntHeader && csvReader.ReadHeader())
                     {
-                        foreach (var value in csvReader.FieldHeaders)
+                        foreach (var value in csvReader.Context.HeaderRecord)
                         {
                             nom = value;
                             iNum = 0;
@@ -163,10 +163,10 @@ namespace EtiqPro.DAL
             // Every column is typed TypeString.
             while (csvReader.Read())
             {
-                iColumnNumber = csvReader.Parser.FieldCount;
-                if (csvReader.FieldHeaders != null)
+                iColumnNumber = csvReader.Context.Record.Length;
+                if (_config.ColumntHeader && csvReader.ReadHeader())
                 {
-                    foreach (var value in csvReader.FieldHeaders)
+                    foreach (var value in csvReader.Context.HeaderRecord)
                     {
                         tmp = value;
                         num = 0;

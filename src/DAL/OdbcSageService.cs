@@ -30,16 +30,16 @@ namespace EtiqPro.DAL
             try
             {
                 var sageOdbcManager = new SageOdbcDataSourceManager();
-                // PayesComptabilité needs only File1, while Commerciale and Paie pass File2 then
-                // File1. Any other SageType leaves the DSN as last configured.
+                // Comptabilité needs only File1, while Gestion commerciale and Immobilisations pass
+                // File2 then File1.
                 switch (_config.SageType)
                 {
-                    case SageFileType.PayesComptabilité:
+                    case SageFileType.SageComptabilite100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File1);
                         break;
 
-                    case SageFileType.Commerciale:
-                    case SageFileType.Paie:
+                    case SageFileType.SageGestionCommerciale100DriverName:
+                    case SageFileType.SageImmobilisations100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File2, _config.File1);
                         break;
                 }
@@ -145,12 +145,12 @@ namespace EtiqPro.DAL
                 // shows up as false here.
                 switch (_config.SageType)
                 {
-                    case SageFileType.PayesComptabilité:
+                    case SageFileType.SageComptabilite100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File1);
                         break;
 
-                    case SageFileType.Commerciale:
-                    case SageFileType.Paie:
+                    case SageFileType.SageGestionCommerciale100DriverName:
+                    case SageFileType.SageImmobilisations100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File2, _config.File1);
                         break;
                 }
@@ -190,12 +190,12 @@ namespace EtiqPro.DAL
                 // from the files it points to.
                 switch (_config.SageType)
                 {
-                    case SageFileType.PayesComptabilité:
+                    case SageFileType.SageComptabilite100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File1);
                         break;
 
-                    case SageFileType.Commerciale:
-                    case SageFileType.Paie:
+                    case SageFileType.SageGestionCommerciale100DriverName:
+                    case SageFileType.SageImmobilisations100DriverName:
                         sageOdbcManager.ConfigSageUserDsn(EnumHelper.GetDescription(_config.SageType), "EtiqPro", _config.File2, _config.File1);
                         break;
                 }

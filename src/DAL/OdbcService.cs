@@ -171,10 +171,12 @@ namespace EtiqPro.DAL
                 {
                     var dt = new DataSet();
 
+                    // Bound first, as in GetDataTable: AddParameter rewrites each @Name to "?".
+                    parameters.ForEach(o => AddParameter(ref sql, commande, o));
+
                     commande.Connection = conn;
                     commande.CommandText = sql;
                     commande.CommandType = CommandType.Text;
-                    parameters.ForEach(o => AddParameter(ref sql, commande, o));
 
                     using (var sd = commande.ExecuteReader())
                     {

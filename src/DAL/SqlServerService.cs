@@ -262,9 +262,9 @@ namespace EtiqPro.DAL
         {
             string returnValue;
 
-            // Integrated security uses the Windows account running the application. Otherwise
-            // UserName and Password from the configuration go into the string.
-            if (_config.AuthenticationType == AuthenticationType.IntegratedSecurity)
+            // Windows authentication uses integrated security with the account running the
+            // application. Otherwise UserName and Password from the configuration go into the string.
+            if (_config.AuthenticationType == AuthenticationType.Windows)
             {
                 returnValue = string.Format("Data Source={0};Initial Catalog={1};Integrated Security=True"
                       , _config.DbServerName

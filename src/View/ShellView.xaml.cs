@@ -95,10 +95,10 @@ namespace EtiqPro.View
                     // Only a trial licence turns on demo mode; any other valid type runs fully.
                     ProgramHelper.Instance.IsDemo = (licence.Type == LicenseType.Trial);
                     if (ProgramHelper.Instance.IsDemo)
-                        this.Title = string.Format(Resources.EtiqProDemoTitleFormat, UITools.GetAssemblyProductAttribute().Product);
+                        this.Title = string.Format(Properties.Resources.EtiqProDemoTitleFormat, UITools.GetAssemblyProductAttribute().Product);
                     // Runs in both cases, so a trial title ends up as the demo title followed by
                     // the customer's company.
-                    base.Title = string.Format(Resources.EtiqProLicenseTitleFormat, base.Title, licence.Customer.Company);
+                    base.Title = string.Format(Properties.Resources.EtiqProLicenseTitleFormat, base.Title, licence.Customer.Company);
                 }
 
             }

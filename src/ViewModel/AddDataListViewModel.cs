@@ -4,6 +4,7 @@ using EtiqPro.Common;
 using EtiqPro.Common.Business;
 using EtiqPro.Common.Dto;
 using EtiqPro.Common.Interface;
+using EtiqPro.Common.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

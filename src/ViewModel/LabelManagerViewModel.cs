@@ -3,6 +3,7 @@ namespace EtiqPro.ViewModel
     using Common;
     using Common.Business;
     using EtiqPro.Common.Dto;
+    using EtiqPro.Common.ViewModel;
 
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;

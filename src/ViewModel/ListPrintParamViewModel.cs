@@ -2,6 +2,7 @@ using EtiqPro.BL.Interface;
 using EtiqPro.BL.Service;
 using EtiqPro.Common.Business;
 using EtiqPro.Common.Dto;
+using EtiqPro.Common.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

@@ -1,11 +1,6 @@
 using EtiqPro.Common;
 using EtiqPro.Common.Dto;
-using EtiqPro.Common.Exception;
 using EtiqPro.Common.Interface;
-using EtiqPro.Common.Service;
-using EtiqPro.Core;
-using EtiqPro.Dao;
-using EtiqPro.Interfaces;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Command;
 using System;

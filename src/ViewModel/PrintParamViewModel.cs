@@ -135,7 +135,7 @@ namespace EtiqPro.ViewModel
         }
 
         /// <summary>
-        /// Only the driver and RAW types get text; any other type gives an empty string. A port of
+        /// Only the driver and network types get text; any other type gives an empty string. A port of
         /// 0 shows as an empty value after "Port :".
         /// </summary>
         public string Description
@@ -146,7 +146,7 @@ namespace EtiqPro.ViewModel
                 {
                     return string.Format("Nom d'imprimante : {0}", PrinterName);
                 }
-                else if (PrinterType == CommunicationType.RAW)
+                else if (PrinterType == CommunicationType.Network)
                 {
                     return string.Format("Adresse : {0} Port : {1}", NetworkIPAddress, NetworkPort);
                 }
@@ -269,7 +269,7 @@ namespace EtiqPro.ViewModel
                 RaiseErrorsChanged("PrinterName");
             }
 
-            if (PrinterType == CommunicationType.RAW)
+            if (PrinterType == CommunicationType.Network)
             {
                 if (string.IsNullOrEmpty(NetworkIPAddress))
                 {

@@ -4,6 +4,7 @@ using EtiqPro.BL.Service;
 using EtiqPro.Common;
 using EtiqPro.Common.Business;
 using EtiqPro.Common.Dto;
+using EtiqPro.Common.ViewModel;
 using EtiqPro.View.Other;
 using EtiqPro.View.Label;
 using MahApps.Metro.Controls;

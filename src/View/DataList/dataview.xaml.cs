@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using EtiqPro.Common.Business;
+using EtiqPro.Common.ViewModel;
 using EtiqPro.Properties;
 
 using EtiqPro.ViewModel;
