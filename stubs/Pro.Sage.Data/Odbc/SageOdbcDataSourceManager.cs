@@ -1,5 +1,6 @@
 // Stand-in for the Sage ODBC provider: SageOdbcDataSourceManager, writing a user DSN through the ODBC installer API. Written from the program's callers; not the vendor's code.
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -16,7 +17,9 @@ namespace Pro.Sage.Data.Odbc
 
         /// <summary>
         /// Writes (or rewrites) the user DSN <paramref name="dsn"/> for the ODBC driver named
-        /// <paramref name="driver"/>, with files[0] as its Database. Throws when the installer refuses.
+        /// <paramref name="driver"/>, with the first file given as its Database (an empty name, such as
+        /// the File2 a Gestion commerciale source leaves blank, is passed over). Throws when the
+        /// installer refuses.
         /// </summary>
         public void ConfigSageUserDsn(string driver, string dsn, params string[] files)
         {
@@ -30,7 +33,8 @@ namespace Pro.Sage.Data.Odbc
                 throw new ArgumentException("Aucun nom de source de données n'est indiqué.", "dsn");
             }
 
-            if (files == null || files.Length == 0 || string.IsNullOrEmpty(files[0]))
+            var database = files == null ? null : files.FirstOrDefault(o => !string.IsNullOrEmpty(o));
+            if (database == null)
             {
                 throw new ArgumentException("Aucun fichier n'est indiqué.", "files");
             }
@@ -39,7 +43,7 @@ namespace Pro.Sage.Data.Odbc
             try
             {
                 Check(SQLWriteDSNToIni(dsn, driver), "SQLWriteDSNToIni");
-                Check(SQLWritePrivateProfileString(dsn, "Database", files[0], "ODBC.INI"), "SQLWritePrivateProfileString");
+                Check(SQLWritePrivateProfileString(dsn, "Database", database, "ODBC.INI"), "SQLWritePrivateProfileString");
             }
             finally
             {
