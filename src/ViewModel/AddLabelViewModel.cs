@@ -86,13 +86,16 @@ namespace EtiqPro.ViewModel
 
         /// <summary>
         /// Set by AddLabelView when it loads; the label layout and the binding columns are handed
-        /// to it at once.
+        /// to it at once. The layout lives in the view, so a view this tab leaves hands it back
+        /// first.
         /// </summary>
         public ILabelEditorView LabelEditor
         {
             get { return _labelEditor; }
             set
             {
+                if (_labelEditor != null && _labelEditor != value)
+                    _label.Data = _labelEditor.GetLabel();
                 _labelEditor = value;
                 if (_labelEditor != null)
                 {

@@ -28,6 +28,16 @@ namespace EtiqPro.View.DataList
         {
 
             this.InitializeComponent();
+            // The tab control reuses this view between two data list tabs: the messages followed
+            // are those of the new view model's Id.
+            this.DataContextChanged += (o, e) =>
+            {
+                if (IsLoaded)
+                {
+                    UserControl_Unloaded(o, null);
+                    UserControl_Loaded(o, null);
+                }
+            };
 
         }
 

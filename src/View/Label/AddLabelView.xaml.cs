@@ -26,6 +26,16 @@ namespace EtiqPro.View.Label
         {
             InitializeComponent();
             AvailableColumns = new List<QueryColumn>();
+            // The tab control reuses this view between two label tabs: the tab left takes its
+            // layout back, the new one gets the editor.
+            DataContextChanged += (o, e) =>
+            {
+                if (!IsLoaded)
+                    return;
+                if (e.OldValue is EtiqPro.ViewModel.AddLabelViewModel)
+                    ((EtiqPro.ViewModel.AddLabelViewModel)e.OldValue).LabelEditor = null;
+                UserControl_Loaded(o, null);
+            };
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
