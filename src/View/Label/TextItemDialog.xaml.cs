@@ -31,25 +31,15 @@ namespace EtiqPro.View.Label
             }
         }
 
-        /// <summary>
-        /// Fills the column choices: an empty one first (no binding), then the columns. A column
-        /// the item is bound to but which is no longer listed is kept as a choice.
-        /// </summary>
         public void SetBindingColumns(List<QueryColumn> columns)
         {
-            var names = new List<string> { string.Empty };
-            names.AddRange(columns.Select(o => o.Name));
-            if (!string.IsNullOrEmpty(_item.DataField) && !names.Contains(_item.DataField))
-                names.Add(_item.DataField);
-            cboDataField.ItemsSource = names;
-            cboDataField.SelectedItem = _item.DataField ?? string.Empty;
+            DataFieldChoices.Fill(cboDataField, columns, _item.DataField);
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            var field = cboDataField.SelectedItem as string;
             _item.Text = txtText.Text;
-            _item.DataField = string.IsNullOrEmpty(field) ? null : field;
+            _item.DataField = DataFieldChoices.Selected(cboDataField);
             DialogResult = true;
         }
     }
