@@ -175,7 +175,7 @@ namespace EtiqPro.ViewModel
         }
 
         /// <summary>
-        /// A null datalist means a new list, which gets Id "2-5" and no Cancel baseline. An
+        /// A null datalist means a new list, which gets Id "2-50" and no Cancel baseline. An
         /// existing list gets "2-5" followed by its Filename, the same string EditData sends with
         /// ViewOpenMessage.
         /// </summary>
@@ -192,7 +192,7 @@ namespace EtiqPro.ViewModel
             }
             else
             {
-                Id = "2-5";
+                Id = "2-50";
                 DisplayName = "Nouvelle liste";
                 this.RaisePropertyChanged(() => this.DisplayName);
             }
