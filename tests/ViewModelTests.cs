@@ -100,5 +100,21 @@ namespace EtiqPro.Tests
 
             Assert.Equal(new[] { "A", "A", "A", "E" }, rows.Rows.Cast<DataRow>().Select(o => o["CODE"]));
         }
+
+        [Fact]
+        public void DataViewKeepsItsPrinterAndLabelWhenItsCombosClear()
+        {
+            var vm = new DataViewModel();
+            var printer = new PrintSettings { Title = "Quai" };
+            var label = new Label("Colis", "", "<xml/>", "colis.dat");
+            vm.SelectedPrinter = printer;
+            vm.SelectedLabel = label;
+
+            vm.SelectedPrinter = null;
+            vm.SelectedLabel = null;
+
+            Assert.Same(printer, vm.SelectedPrinter);
+            Assert.Same(label, vm.SelectedLabel);
+        }
     }
 }

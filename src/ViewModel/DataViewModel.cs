@@ -128,6 +128,10 @@ namespace EtiqPro.ViewModel
             }
             set
             {
+                // A null comes from a combo whose list was replaced: the selection and the saved
+                // choice stay, and SetDataListParam picks them again in the new list.
+                if (value == null)
+                    return;
                 _selectedPrinter = value;
                 // Each selection change from the view is saved to the list parameters at once. No
                 // change notification is raised here.
@@ -151,6 +155,8 @@ namespace EtiqPro.ViewModel
             }
             set
             {
+                if (value == null)
+                    return;
                 _selectedLabel = value;
                 // Saves at once, like SelectedPrinter, so the label and the printer for this list
                 // are always stored together.
