@@ -33,6 +33,8 @@ namespace EtiqPro.ViewModel
         // Handed to the editor once and filled in place, so its dialogs see the columns as soon
         // as they are loaded.
         private readonly List<QueryColumn> _columns = new List<QueryColumn>();
+        // Each reading of the columns waits for the one before, so the last tick is applied last.
+        private Task _columnsRead = Task.FromResult(true);
 
         public string Id { get; set; }
 
@@ -178,8 +180,8 @@ namespace EtiqPro.ViewModel
         }
 
         /// <summary>
-        /// Lists every data list, ticked when mapped to this label, and reads the columns of the
-        /// ticked lists for the editor's binding choices.
+        /// Lists every data list, ticked when mapped to this label, then reads the columns of the
+        /// ticked lists for the editor's binding choices, and again whenever a tick changes.
         /// </summary>
         private async void LoadData()
         {
@@ -191,19 +193,6 @@ namespace EtiqPro.ViewModel
                     var dataLists = _service.DataManager.GetDataLists(null);
                     var mapping = _service.ConfigManager.GetDataListByLabelMapping(_label.Key);
 
-                    var columns = new List<QueryColumn>();
-                    foreach (var dataList in dataLists.Where(o => mapping.Contains(o.Key)))
-                    {
-                        try
-                        {
-                            columns.AddRange(_service.DataManager.GetAvailableColumns(dataList).Where(o => !columns.Any(c => c.Name == o.Name)));
-                        }
-                        catch (Exception)
-                        {
-                            // A list whose columns cannot be read adds none.
-                        }
-                    }
-
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
                         this.RaisePropertyChanged(() => this.Title);
@@ -212,12 +201,16 @@ namespace EtiqPro.ViewModel
                         ListDataListSelected = new ObservableCollection<SelectedTitleViewModel>();
                         foreach (var o in dataLists)
                         {
-                            ListDataListSelected.Add(new SelectedTitleViewModel(o.Title, o.Description, mapping.Contains(o.Key), o.Key));
+                            var item = new SelectedTitleViewModel(o.Title, o.Description, mapping.Contains(o.Key), o.Key);
+                            item.PropertyChanged += (sender, e) =>
+                            {
+                                if (e.PropertyName == "IsSelected")
+                                    LoadColumns(dataLists);
+                            };
+                            ListDataListSelected.Add(item);
                         }
                         this.RaisePropertyChanged(() => this.ListDataListSelected);
-
-                        _columns.Clear();
-                        _columns.AddRange(columns);
+                        LoadColumns(dataLists);
                     });
                 });
                 SetDirty(false);
@@ -230,6 +223,36 @@ namespace EtiqPro.ViewModel
             {
                 IsBusy = false;
             }
+        }
+
+        /// <summary>
+        /// Fills the list handed to the editor again with the columns of those data lists that are
+        /// ticked, read off the UI thread.
+        /// </summary>
+        private void LoadColumns(List<DataList> dataLists)
+        {
+            var ticked = dataLists.Where(o => ListDataListSelected.Any(s => s.IsSelected && s.Key == o.Key)).ToList();
+            _columnsRead = _columnsRead.ContinueWith(t =>
+            {
+                var columns = new List<QueryColumn>();
+                foreach (var dataList in ticked)
+                {
+                    try
+                    {
+                        columns.AddRange(_service.DataManager.GetAvailableColumns(dataList).Where(o => !columns.Any(c => c.Name == o.Name)));
+                    }
+                    catch (Exception)
+                    {
+                        // A list whose columns cannot be read adds none.
+                    }
+                }
+
+                DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                {
+                    _columns.Clear();
+                    _columns.AddRange(columns);
+                });
+            });
         }
 
         /// <summary>
