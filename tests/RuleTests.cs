@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
 using EtiqPro.BL.Service;
 using EtiqPro.Common;
 using EtiqPro.Common.Business;
@@ -115,6 +117,30 @@ namespace EtiqPro.Tests
             var read = (DataList)FileHelper.DeserializeObject<DataList>(Folder, "s.dat");
             Assert.Equal(new[] { "Secret", "Liste", "select 1" }, new[] { read.Title, read.Description, read.Query });
             Assert.Null(FileHelper.DeserializeObject<DataList>(Folder, "absent.dat"));
+
+            var bytes = new byte[] { 1, 2, 3 };
+            Assert.Equal(bytes, CryptoTools.Decrypt(CryptoTools.Encrypt(bytes, CryptoTools.PassPhrase, CryptoTools.InitVectorBytesEtiqPro), CryptoTools.PassPhrase, CryptoTools.InitVectorBytesEtiqPro));
+            // A type that no data file holds is refused.
+            new System.Text.StringBuilder("x").SerializeObject(Folder, "other.dat");
+            Assert.Throws<SerializationException>(() => FileHelper.DeserializeObject<DataList>(Folder, "other.dat"));
+        }
+
+        public class Holder
+        {
+            public SerializableStringDictionary Values { get; set; }
+            public string After { get; set; }
+        }
+
+        [Fact]
+        public void StringDictionaryIsReadBackUnderAPropertyName()
+        {
+            var serializer = new XmlSerializer(typeof(Holder));
+            var text = new StringWriter();
+            serializer.Serialize(text, new Holder { Values = new SerializableStringDictionary { { "a", "1" } }, After = "fin" });
+
+            var read = (Holder)serializer.Deserialize(new StringReader(text.ToString()));
+
+            Assert.Equal(new[] { "1", "fin" }, new[] { read.Values["a"], read.After });
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using EtiqPro.Common;
 using EtiqPro.Common.Dto;
+using EtiqPro.Common.ViewModel;
 using EtiqPro.ViewModel;
 using Neodynamic.SDK.Printing;
 using Xunit;
@@ -99,6 +100,7 @@ namespace EtiqPro.Tests
             var rows = (DataTable)typeof(DataViewModel).GetMethod("GetDataPrint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
 
             Assert.Equal(new[] { "A", "A", "A", "E" }, rows.Rows.Cast<DataRow>().Select(o => o["CODE"]));
+            Assert.Empty(new ViewPrintPreviewMessage("PRINT", rows.Clone(), null, null).Data.Rows);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace EtiqPro.Common.Business
 
         public static byte[] Decrypt(byte[] cipherTextBytes, string passPhrase, byte[] initVectorBytes)
         {
-            byte[] plainTextBytes = new byte[cipherTextBytes.Length];
+            byte[] plainTextBytes = null;
             using (var pwdBytes = new PasswordDeriveBytes(passPhrase, null))
             {
                 var keyBytes = pwdBytes.GetBytes(KeySize / 8);
@@ -47,7 +47,10 @@ namespace EtiqPro.Common.Business
                         using (var memoryStream = new MemoryStream(cipherTextBytes))
                         {
                             var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
-                            cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                            // Read to the end: the plain text is shorter than the cipher text
+                            var plainStream = new MemoryStream();
+                            cryptoStream.CopyTo(plainStream);
+                            plainTextBytes = plainStream.ToArray();
                         }
                     }
                 }

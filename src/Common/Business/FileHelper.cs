@@ -1,6 +1,7 @@
 using EtiqPro.Common.Dto;
 using EtiqPro.Properties;
 using System;
+using System.Collections.Generic;
 using System.Deployment.Application;
 using System.IO;
 using System.Linq;
@@ -222,17 +223,49 @@ namespace EtiqPro.Common.Business
                 assemblyName = currentAssemb.FullName;
 
                 typeToDeserialize = System.Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
-                return typeToDeserialize;
+                return CheckDataType(typeToDeserialize, typeName);
             }
             else if (typeName.Contains("Etiq100"))
             {
                 typeName = typeName.Replace("Etiq100", "EtiqPro");
                 typeName = typeName.Replace("Version=0.8.7.0", "Version=" + currentVersion);
                 typeToDeserialize = System.Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
-                return typeToDeserialize;
+                return CheckDataType(typeToDeserialize, typeName);
             }
 
-            return typeToDeserialize;
+            // Any other type is bound here too, never by the formatter's default binding
+            typeToDeserialize = System.Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            return CheckDataType(typeToDeserialize, typeName);
+        }
+
+        /// <summary>
+        /// Only the types that the data files hold are read: the program's own, enums, primitives,
+        /// string, decimal, DateTime, Guid, arrays of them, and lists and dictionaries of them with
+        /// their comparers.
+        /// </summary>
+        private static System.Type CheckDataType(System.Type type, string typeName)
+        {
+            if (type == null || !IsDataType(type))
+            {
+                throw new SerializationException("Type non autorisé dans un fichier de données : " + typeName);
+            }
+            return type;
+        }
+
+        private static bool IsDataType(System.Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsDataType(type.GetElementType());
+            }
+            if (type.IsGenericType && !type.GetGenericArguments().All(IsDataType))
+            {
+                return false;
+            }
+            return type.Assembly == Assembly.GetExecutingAssembly() || type.IsEnum || type.IsPrimitive
+                || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid)
+                || (type.IsGenericType && new[] { typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>) }.Contains(type.GetGenericTypeDefinition()))
+                || (type.Assembly == typeof(object).Assembly && type.GetInterfaces().Any(o => o.IsGenericType && o.GetGenericTypeDefinition() == typeof(IEqualityComparer<>)));
         }
     }
 }

@@ -17,11 +17,19 @@ namespace EtiqPro.Common.Business
 
         public void ReadXml(XmlReader reader)
         {
-            while (reader.Read())
+            // The element may bear any name (a property's, say): its end is found by its depth
+            var depth = reader.Depth;
+            var isEmpty = reader.IsEmptyElement;
+            while (!isEmpty && reader.Read())
             {
-                if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == GetType().Name)
+                if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)
                 {
                     break;
+                }
+
+                if (reader.NodeType != XmlNodeType.Element)
+                {
+                    continue;
                 }
 
                 var name = reader["Name"];
@@ -34,6 +42,9 @@ namespace EtiqPro.Common.Business
 
                 this[name] = value;
             }
+
+            // Past the end tag (or the empty element), as the reader expects
+            reader.Read();
         }
 
         public void WriteXml(XmlWriter writer)

@@ -34,7 +34,9 @@ namespace EtiqPro.Common.Controls
 
         private bool IsAutorisedKey(Key inKey)
         {
-            if ((inKey >= Key.A && inKey <= Key.Z) || (char)inKey == '_')
+            // The underscore is on a digit or an Oem key, which one depends on the layout:
+            // those keys pass, and OnTextChanged removes any other character they type.
+            if ((inKey >= Key.A && inKey <= Key.Z) || (inKey >= Key.D0 && inKey <= Key.D9) || (inKey >= Key.Oem1 && inKey <= Key.Oem102))
                 return true;
             else
                 return false;
@@ -81,16 +83,18 @@ namespace EtiqPro.Common.Controls
 
         protected void OnKeyDown(object sender, KeyEventArgs e)
         {
-            // Setting Handled stops the key before it reaches the text box, unless it is a letter
-            // key or an action key. Pasted text does not pass through here.
+            // Setting Handled stops the key before it reaches the text box, unless it is a letter,
+            // digit or Oem key, or an action key. Pasted text does not pass through here.
             e.Handled = (!IsAutorisedKey(e.Key) && (!IsActionKey(e.Key)));
         }
 
         protected void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             // Setting base.Text raises TextChanged again. The second pass finds nothing left to
-            // remove, so it ends there.
+            // remove, so it ends there. The caret stays after the text typed before it.
+            var caret = CaretIndex - (Text.Length - LeaveOnlyAutorisedCaracters(Text).Length);
             base.Text = LeaveOnlyAutorisedCaracters(Text);
+            CaretIndex = Math.Max(caret, 0);
         }
     }
 }

@@ -18,14 +18,14 @@ namespace EtiqPro.Common.ViewModel
         public ViewPrintPreviewMessage(string message, DataTable data, Label label)
         {
             Message = message;
-            Data = data.Rows.OfType<DataRow>().Take(MaxNumberLabelPreview).CopyToDataTable();
+            Data = data.Rows.Count == 0 ? data.Clone() : data.Rows.OfType<DataRow>().Take(MaxNumberLabelPreview).CopyToDataTable();
             Label = label;
         }
 
         public ViewPrintPreviewMessage(string message, DataTable data, Label label, PrintSettings printer)
         {
             Message = message;
-            Data = data.Rows.OfType<DataRow>().Take(MaxNumberLabelPrint).CopyToDataTable();
+            Data = data.Rows.Count == 0 ? data.Clone() : data.Rows.OfType<DataRow>().Take(MaxNumberLabelPrint).CopyToDataTable();
             Label = label;
             Printer = printer;
         }
