@@ -61,6 +61,12 @@ namespace EtiqPro.Tests
             var columns = _service.DataManager.GetAvailableColumns(list);
             Assert.Equal(new[] { "CODE", "QTE" }, columns.Select(o => o.Name));
             Assert.Equal(ParameterType.TypeInteger, columns[1].DataType);
+
+            // Bound in the order of the text, once per use, a name apart from a longer one it
+            // begins; a join's second CODE is numbered.
+            _service.ConfigManager.SaveParameters(new List<Parameter> { new Parameter("FAMILLE", "Famille", "VIS", ParameterType.TypeString), new Parameter("FAMILLE_B", "Autre", "ECROU", ParameterType.TypeString) });
+            var pairs = _service.DataManager.GetDataRows(new DataList("Paires", "", "select a.CODE, b.CODE from ARTICLE a join ARTICLE b on b.FAMILLE = @FAMILLE_B where a.FAMILLE = @FAMILLE or a.CODE = @FAMILLE order by a.CODE", null));
+            Assert.Equal(new[] { "V1 E1", "V2 E1" }, pairs.Rows.Cast<System.Data.DataRow>().Select(o => o["CODE"] + " " + o["CODE 1"]));
         }
 
         [Fact]

@@ -88,11 +88,11 @@ namespace EtiqPro.Tests
             Assert.Equal(2, table.Rows.Count);
             Assert.Equal(new[] { "QTY", "QTY 1", "QTY 1 2" }, withHeader.GetAvailableColumns("d.csv", null).Select(o => o.Name));
 
-            // Without a header the first record only names the columns.
+            // Without a header the first record is the first row.
             var noHeader = new CsvService(new DsConfig { FolderPath = Folder, ColumnDelimeter = ";", ColumntHeader = false });
             table = noHeader.GetDataTable("d.csv", new List<Parameter>(), 0);
             Assert.Equal(new[] { "COLONNE 1", "COLONNE 2", "COLONNE 3" }, table.Columns.Cast<DataColumn>().Select(o => o.ColumnName));
-            Assert.Equal(3, table.Rows.Count);
+            Assert.Equal(new[] { "Qty", "1", "4", "7" }, table.Rows.Cast<DataRow>().Select(o => o[0]));
             Assert.Equal(new[] { "COLONNE 1", "COLONNE 2", "COLONNE 3" }, noHeader.GetAvailableColumns("d.csv", null).Select(o => o.Name));
 
             var missing = Assert.Throws<Exception>(() => noHeader.GetDataTable("absent.csv", new List<Parameter>(), 0));
@@ -103,9 +103,11 @@ namespace EtiqPro.Tests
         public void SqlServerRefusesWritingQueriesBeforeConnecting()
         {
             var service = new SqlServerService(new DsConfig { DbServerName = "no-such-server", DbName = "db", AuthenticationType = AuthenticationType.Windows });
-            var sql = "delete from T";
-            Assert.Equal("La requête ne peut pas contenir INSERT/UPDATE/DELETE", Assert.Throws<Exception>(() => service.GetDataTable(sql, new List<Parameter>(), 0)).Message);
-            Assert.Equal("La requête ne peut pas contenir INSERT/UPDATE/DELETE", Assert.Throws<Exception>(() => service.GetAvailableColumns(sql, new List<Parameter>())).Message);
+            foreach (var sql in new[] { "delete from T", "delete\nfrom T" })
+            {
+                Assert.Equal("La requête ne peut pas contenir INSERT/UPDATE/DELETE", Assert.Throws<Exception>(() => service.GetDataTable(sql, new List<Parameter>(), 0)).Message);
+                Assert.Equal("La requête ne peut pas contenir INSERT/UPDATE/DELETE", Assert.Throws<Exception>(() => service.GetAvailableColumns(sql, new List<Parameter>())).Message);
+            }
         }
 
         [Fact]

@@ -51,8 +51,8 @@ namespace EtiqPro.DAL
 
             while (csvReader.Read())
             {
-                // The record returned by the first Read only builds the columns. Its fields are
-                // not added as a data row.
+                // The record returned by the first Read builds the columns. It is the header when
+                // ColumntHeader is set; otherwise it is the first data row and is added below.
                 if (bEntete)
                 {
                     iColumnNumber = csvReader.Context.Record.Length;
@@ -85,8 +85,13 @@ namespace EtiqPro.DAL
 
                     //Si c'est une entête on rentre pas dedans
                     bEntete = false;
+                    if (_config.ColumntHeader)
+                    {
+                        continue;
+                    }
                 }
-                else
+
+                if (!bEntete)
                 {
                     if (i >= rowNumber && rowNumber > 0)
                     {

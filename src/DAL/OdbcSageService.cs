@@ -225,11 +225,11 @@ namespace EtiqPro.DAL
 
                                 // The mapping matches the plain ODBC service so both sources
                                 // report the same column types.
-                                if (column.DataType == typeof(float) || column.DataType == typeof(byte) || column.DataType == typeof(short) || column.DataType == typeof(int) || column.DataType == typeof(Int64) || column.DataType == typeof(UInt16) || column.DataType == typeof(uint) || column.DataType == typeof(UInt64))
+                                if (column.DataType == typeof(byte) || column.DataType == typeof(short) || column.DataType == typeof(int) || column.DataType == typeof(Int64) || column.DataType == typeof(UInt16) || column.DataType == typeof(uint) || column.DataType == typeof(UInt64))
                                 {
                                     type = ParameterType.TypeInteger;
                                 }
-                                else if (column.DataType == typeof(Double) || column.DataType == typeof(decimal))
+                                else if (column.DataType == typeof(float) || column.DataType == typeof(Double) || column.DataType == typeof(decimal))
                                 {
                                     type = ParameterType.TypeDecimal;
                                 }
@@ -298,9 +298,8 @@ namespace EtiqPro.DAL
                     break;
 
                 case Common.Dto.ParameterType.TypeDecimal:
-                    // Decimal values are sent as SmallMoney here, unlike the Numeric type used by
-                    // the plain ODBC service.
-                    commande.Parameters.Add(new SageParameter(paramName, SageDbType.SmallMoney, param.Value));
+                    // Decimal values are sent as Numeric, as the plain ODBC service sends them.
+                    commande.Parameters.Add(new SageParameter(paramName, SageDbType.Numeric, param.Value));
                     break;
 
                 case Common.Dto.ParameterType.TypeBool:

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace EtiqPro.DAL
 {
@@ -39,8 +41,11 @@ namespace EtiqPro.DAL
                     var dt = new DataSet();
                     // AddParameter rewrites sql by ref, replacing each @Name with "?", so this
                     // must run before CommandText is assigned. ODBC binds "?" markers by position,
-                    // so the parameter list order must match the order of the markers in the text.
-                    parameters.ForEach(o => AddParameter(ref sql, commande, o));
+                    // so the markers are taken in the order of the text, once per use.
+                    foreach (Match marker in Regex.Matches(sql, @"@\w+"))
+                    {
+                        parameters.Where(o => "@" + o.Name == marker.Value).Take(1).ToList().ForEach(o => AddParameter(ref sql, commande, o));
+                    }
 
                     commande.Connection = conn;
                     commande.CommandText = sql;
@@ -59,7 +64,13 @@ namespace EtiqPro.DAL
                                 var row = schema.Rows[iCol];
                                 // Columns take the provider's .NET type, so the values from
                                 // GetValue are stored without conversion.
-                                var column = new DataColumn(row["ColumnName"].ToString(), (Type)row["DataType"]);
+                                var name = row["ColumnName"].ToString();
+                                // A name met again (a join) is numbered: CODE, CODE 1, CODE 2
+                                for (var iNum = 1; dtTemp.Columns.Contains(name); iNum++)
+                                {
+                                    name = row["ColumnName"] + " " + iNum;
+                                }
+                                var column = new DataColumn(name, (Type)row["DataType"]);
                                 dtTemp.Columns.Add(column);
                             }
 
@@ -172,7 +183,10 @@ namespace EtiqPro.DAL
                     var dt = new DataSet();
 
                     // Bound first, as in GetDataTable: AddParameter rewrites each @Name to "?".
-                    parameters.ForEach(o => AddParameter(ref sql, commande, o));
+                    foreach (Match marker in Regex.Matches(sql, @"@\w+"))
+                    {
+                        parameters.Where(o => "@" + o.Name == marker.Value).Take(1).ToList().ForEach(o => AddParameter(ref sql, commande, o));
+                    }
 
                     commande.Connection = conn;
                     commande.CommandText = sql;
@@ -190,14 +204,14 @@ namespace EtiqPro.DAL
                                 var column = new DataColumn(name, (Type)row["DataType"]);
                                 var type = ParameterType.TypeString;
 
-                                // float, byte and the signed and unsigned integer types all map to
-                                // TypeInteger, Double and decimal map to TypeDecimal, and every
-                                // type not listed falls back to TypeString.
-                                if (column.DataType == typeof(float) || column.DataType == typeof(byte) || column.DataType == typeof(short) || column.DataType == typeof(int) || column.DataType == typeof(Int64) || column.DataType == typeof(UInt16) || column.DataType == typeof(uint) || column.DataType == typeof(UInt64))
+                                // byte and the signed and unsigned integer types all map to
+                                // TypeInteger, float, Double and decimal map to TypeDecimal, and
+                                // every type not listed falls back to TypeString.
+                                if (column.DataType == typeof(byte) || column.DataType == typeof(short) || column.DataType == typeof(int) || column.DataType == typeof(Int64) || column.DataType == typeof(UInt16) || column.DataType == typeof(uint) || column.DataType == typeof(UInt64))
                                 {
                                     type = ParameterType.TypeInteger;
                                 }
-                                else if (column.DataType == typeof(Double) || column.DataType == typeof(decimal))
+                                else if (column.DataType == typeof(float) || column.DataType == typeof(Double) || column.DataType == typeof(decimal))
                                 {
                                     type = ParameterType.TypeDecimal;
                                 }
@@ -250,8 +264,8 @@ namespace EtiqPro.DAL
                 return;
             }
 
-            //Replace du nom par ?
-            sql = sql.Replace(paramName, "?");
+            //Replace du nom par ? (the first use left of this name, not a longer name it begins)
+            sql = new Regex(Regex.Escape(paramName) + @"\b").Replace(sql, "?", 1);
 
             switch (param.DataType)
             {
@@ -278,8 +292,8 @@ namespace EtiqPro.DAL
                 default:
                     return;
             }
-            // The value is set through a lookup by the same name the parameter was added under.
-            commande.Parameters[paramName].Value = param.Value;
+            // The value goes to the parameter just added: a name used twice is added twice.
+            commande.Parameters[commande.Parameters.Count - 1].Value = param.Value;
         }
         #endregion
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 using EtiqPro.Common;
 using EtiqPro.Common.Dto;
 
@@ -32,9 +33,9 @@ namespace EtiqPro.DAL
             // on ne veut que des 'SELECT' , pas d'insert/update/delete
             var up = sql.ToUpper();
             // This is a substring test on the upper-cased text. Any INSERT, UPDATE or DELETE
-            // followed by a space is rejected wherever it appears, including inside literals or
-            // names such as LAST_UPDATE.
-            if (up.Contains("INSERT ") || up.Contains("UPDATE ") || up.Contains("DELETE "))
+            // followed by white space is rejected wherever it appears, including inside literals
+            // or names such as LAST_UPDATE. Any other statement is rolled back below.
+            if (Regex.IsMatch(up, @"(INSERT|UPDATE|DELETE)\s"))
             {
                 throw new Exception("La requête ne peut pas contenir INSERT/UPDATE/DELETE");
             }
@@ -49,6 +50,8 @@ namespace EtiqPro.DAL
                     var dt = new DataTable();
                     var comm = connection.CreateCommand();
                     comm.CommandText = sql;
+                    // Rolled back once read: whatever the text runs, no change is kept
+                    comm.Transaction = connection.BeginTransaction();
 
                     //Ajout des parametres dynamiques
                     parameters.ForEach((o) =>
@@ -67,6 +70,7 @@ namespace EtiqPro.DAL
                         //Si on souhaite retourner qu'un nombre maximum de résultats:
                         adap.Fill(0, rowNumber, dt);
                     }
+                    comm.Transaction.Rollback();
                     // The finally block still runs after this return, so the connection is closed
                     // before the caller gets the table. The DataTable does not need the connection
                     // afterwards.
@@ -156,7 +160,7 @@ namespace EtiqPro.DAL
 
             // on ne veut que des 'SELECT' , pas d'insert/update/delete
             var up = sql.ToUpper();
-            if (up.Contains("INSERT ") || up.Contains("UPDATE ") || up.Contains("DELETE "))
+            if (Regex.IsMatch(up, @"(INSERT|UPDATE|DELETE)\s"))
             {
                 throw new Exception("La requête ne peut pas contenir INSERT/UPDATE/DELETE");
             }
@@ -174,6 +178,8 @@ namespace EtiqPro.DAL
                     // create the DataReader to retrieve data
                     var comm = connection.CreateCommand();
                     comm.CommandText = sql;
+                    // Rolled back once read, as in GetDataTable
+                    comm.Transaction = connection.BeginTransaction();
 
                     //Ajout des parametres
                     parameters.ForEach((o) =>
@@ -187,6 +193,7 @@ namespace EtiqPro.DAL
                     {
                         dataSource = reader.GetSchemaTable();
                     }
+                    comm.Transaction.Rollback();
 
                     if (dataSource != null)
                     {
@@ -202,10 +209,9 @@ namespace EtiqPro.DAL
                             var p = ParameterType.TypeString;
 
                             // SQL real columns arrive as float and SQL float columns arrive as
-                            // double. Types not listed, such as string, Guid or byte[], stay
-                            // TypeString.
-                            if (column.DataType == typeof(float)
-                                || column.DataType == typeof(byte)
+                            // double: both are TypeDecimal. Types not listed, such as string, Guid
+                            // or byte[], stay TypeString.
+                            if (column.DataType == typeof(byte)
                                 || column.DataType == typeof(short)
                                 || column.DataType == typeof(int)
                                 || column.DataType == typeof(long)
@@ -215,7 +221,8 @@ namespace EtiqPro.DAL
                             {
                                 p = ParameterType.TypeInteger;
                             }
-                            else if (column.DataType == typeof(double)
+                            else if (column.DataType == typeof(float)
+                                || column.DataType == typeof(double)
                                 || column.DataType == typeof(decimal))
                             {
                                 p = ParameterType.TypeDecimal;

@@ -84,8 +84,8 @@ namespace Pro.Sage.Data
                     return OdbcType.SmallDateTime;
                 case SageDbType.Int:
                     return OdbcType.Int;
-                case SageDbType.SmallMoney:
-                    return OdbcType.Decimal;
+                case SageDbType.Numeric:
+                    return OdbcType.Numeric;
                 case SageDbType.SmallInt:
                     return OdbcType.SmallInt;
                 default:

@@ -17,7 +17,7 @@ namespace Pro.Sage.Data
         VarChar,
         SmallDateTime,
         Int,
-        SmallMoney,
+        Numeric,
         SmallInt
     }
 }
