@@ -73,12 +73,15 @@ namespace EtiqPro.View.Label
                         MemoryStream ms = new MemoryStream();
 
                         printJob.ExportToImage(ms, new ImageSettings(ImageFormat.Tiff), _dpi);
+                        // The export may leave the stream at its end; the decoder reads from the start.
+                        ms.Position = 0;
 
                         // LoadImage touches controls, so it is queued to the UI thread rather than
-                        // run here.
+                        // run here. It runs outside LoadData's try, so its own errors are caught here.
                         GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
-                            LoadImage(ms);
+                            try { LoadImage(ms); }
+                            catch (Exception ex) { UITools.Instance.ShowMessageErrorAsync(ex); }
                         });
 
                     }    
@@ -167,7 +170,7 @@ namespace EtiqPro.View.Label
             //compute the stride
             int pixelWidth = bitmapFrame.PixelWidth;
             int pixelHeight = bitmapFrame.PixelHeight;
-            int stride = pixelWidth * (bitmapFrame.Format.BitsPerPixel / 4);
+            int stride = (pixelWidth * bitmapFrame.Format.BitsPerPixel + 7) / 8;
 
             //create a byte[]
             byte[] pixels = new byte[stride * pixelHeight];
