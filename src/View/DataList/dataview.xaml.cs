@@ -227,9 +227,9 @@ namespace EtiqPro.View.DataList
                             }
 
                             // The quantity is cleared while the table is being built, before the
-                            // print message is sent, so it no longer shows in the grid even if
-                            // printing is refused below.
-                            if (Settings.Default.ResetQty)
+                            // print message is sent, and only when a label layout is chosen, so
+                            // nothing is cleared when printing is refused below.
+                            if (Settings.Default.ResetQty && (this.DataContext as DataViewModel).SelectedLabel != null)
                             {
                                 record.Cells["QUANTITE"].Value = 0;
                                 record.Cells["CHECK"].Value = false;
