@@ -246,7 +246,7 @@ namespace EtiqPro.View.Label
                     if (thermalLabelEditor1.LabelDocument.UnitType == UnitType.Inch)
                         unit = "in";
                     else if (thermalLabelEditor1.LabelDocument.UnitType == UnitType.Dot)
-                        unit = "dpi";
+                        unit = "dots";
                     else if (thermalLabelEditor1.LabelDocument.UnitType == UnitType.Pica)
                         unit = "pc";
                     else if (thermalLabelEditor1.LabelDocument.UnitType == UnitType.Point)
