@@ -227,9 +227,9 @@ namespace EtiqPro.View.DataList
                             }
 
                             // The quantity is cleared while the table is being built, before the
-                            // print message is sent, and only when a label layout is chosen, so
-                            // nothing is cleared when printing is refused below.
-                            if (Settings.Default.ResetQty && (this.DataContext as DataViewModel).SelectedLabel != null)
+                            // print message is sent, and only when a label layout and a printer
+                            // are chosen, so nothing is cleared when printing is refused or fails.
+                            if (Settings.Default.ResetQty && (this.DataContext as DataViewModel).SelectedLabel != null && (this.DataContext as DataViewModel).SelectedPrinter != null)
                             {
                                 record.Cells["QUANTITE"].Value = 0;
                                 record.Cells["CHECK"].Value = false;
