@@ -84,6 +84,13 @@ namespace EtiqPro.Tests
         }
 
         [Fact]
+        public void DataListTabWhoseListsNeverLoadedIsClean()
+        {
+            // As after a failed first load: the tick lists were never built.
+            Assert.False(new AddDataListViewModel().IsDirty());
+        }
+
+        [Fact]
         public void PrintRowsRepeatEachTickedRowByItsQuantity()
         {
             var vm = new DataViewModel();

@@ -200,7 +200,7 @@ namespace EtiqPro.ViewModel
             _dataList = datalist;
             Messenger.Default.Register<DataSourceMessage>(this, ProcessDataSourceMessage);
             CloseTab = new RelayCommand(CloseTabEvent);
-            Load = new RelayCommand(LoadData);
+            Load = new RelayCommand(() => LoadData());
             Cancel = new RelayCommand(CancelData);
             Save = new RelayCommand(async () => await Task.Run(() => SaveData()));
             ExecuteQuery = new RelayCommand(ExecuteQueryData, ExecuteQueryCanExecute);
@@ -262,7 +262,7 @@ namespace EtiqPro.ViewModel
         /// thread. A null `_dataList` becomes an empty DataList, so a new list opens with blank
         /// fields.
         /// </summary>
-        private async void LoadData()
+        private async Task LoadData()
         {
             try
             {
@@ -454,7 +454,7 @@ namespace EtiqPro.ViewModel
                    // The restored content becomes what Cancel returns to.
                    _olddataList = UITools.CopyObject(_dataList);
                });
-                LoadData();
+                await LoadData();
                 Messenger.Default.Send(new DataListMessage("REFRESH", _dataList));
                 SetDirty(true);
             }
@@ -622,8 +622,8 @@ namespace EtiqPro.ViewModel
         /// </summary>
         public bool IsDirty()
         {
-            var hasDirtyDSItem = ListDataSourceSelected.Any(o => o.IsDirty());
-            var hasDirtyLabelItem = ListLabelSelected.Any(o => o.IsDirty());
+            var hasDirtyDSItem = ListDataSourceSelected != null && ListDataSourceSelected.Any(o => o.IsDirty());
+            var hasDirtyLabelItem = ListLabelSelected != null && ListLabelSelected.Any(o => o.IsDirty());
 
             return _isDirty || hasDirtyDSItem || hasDirtyLabelItem;
         }
