@@ -127,8 +127,8 @@ namespace EtiqPro.ViewModel
         }
 
         /// <summary>
-        /// Replaced as a whole on each mapping load and raised afterwards; it is never cleared in
-        /// place.
+        /// Replaced as a whole by the selected entry's mapping load and raised afterwards; it is
+        /// never cleared in place.
         /// </summary>
         public ObservableCollection<SelectedTitleViewModel> ListDataListSelected { get; set; }
 
@@ -321,6 +321,8 @@ namespace EtiqPro.ViewModel
         /// </summary>
         private async void ChargerMappingDataSourceDataList()
         {
+            // Loads can overlap and end out of order: a load applies only while its entry is selected.
+            var dataSource = SelectedDataSource;
             try
             {
                 IsBusy = true;
@@ -338,16 +340,18 @@ namespace EtiqPro.ViewModel
 
                     List<string> mappingDl = new List<string>();
                     // With no selection the mapping is empty and every data list shows unticked.
-                    if (SelectedDataSource != null)
+                    if (dataSource != null)
                     {
-                        mappingDl = _service.ConfigManager.GetDataListByDataSourceMapping(SelectedDataSource.Title);
+                        mappingDl = _service.ConfigManager.GetDataListByDataSourceMapping(dataSource.Title);
                     }
 
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
+                if (dataSource != SelectedDataSource)
+                    return;
 
                 ListDataListSelected = new ObservableCollection<SelectedTitleViewModel>();
-                foreach (DataList o in datalists)
+                foreach (DataList o in datalists ?? new List<DataList>())
                 {
                     // Ticked when the data list's Key appears in the stored mapping.
                     ListDataListSelected.Add(new SelectedTitleViewModel(o.Title, o.Description, mappingDl.Contains(o.Key), o.Key));
@@ -475,7 +479,7 @@ namespace EtiqPro.ViewModel
 
                         // Resets the form to a blank entry, then reloads. The reload creates new
                         // entries whose oldData matches what was just saved.
-                        InitData();
+                        DispatcherHelper.CheckBeginInvokeOnUI(InitData);
                         LoadData();
 
                         Messenger.Default.Send<DataSourceMessage>(new DataSourceMessage("REFRESH_DATASOURCE_LIST"));
