@@ -204,6 +204,9 @@ namespace EtiqPro.ViewModel
                        ListPrintParam = new ObservableCollection<PrintParamViewModel>();
                        data.ForEach(o => { ListPrintParam.Add(new PrintParamViewModel(o, this)); });
                        RaisePropertyChanged("ListPrintParam");
+                       // The profile being edited becomes its reloaded entry (profiles are known by
+                       // title), so a later save replaces it instead of appending it again.
+                       SelectedPrintParam = ListPrintParam.Where(o => o.Title == SelectedPrintParam.GetOldData().Title).FirstOrDefault() ?? SelectedPrintParam;
                        Printers = new List<string>();
                        foreach (var item in printersTmp)
                        {

@@ -101,6 +101,7 @@ namespace EtiqPro.ViewModel
             {
                 Data.NetworkIPAddress = value;
                 RaisePropertyChanged("NetworkIPAddress");
+                RaisePropertyChanged("Description");
             }
         }
 
@@ -111,6 +112,7 @@ namespace EtiqPro.ViewModel
             {
                 Data.NetworkPort = value == null ? 00 : value.Value;
                 RaisePropertyChanged("NetworkPort");
+                RaisePropertyChanged("Description");
             }
         }
 
@@ -121,6 +123,7 @@ namespace EtiqPro.ViewModel
             {
                 Data.PrinterName = value;
                 RaisePropertyChanged("PrinterName");
+                RaisePropertyChanged("Description");
             }
         }
 
@@ -168,6 +171,11 @@ namespace EtiqPro.ViewModel
             oldData = UITools.CopyObject(data);
             Delete = new RelayCommand(DeleteData);
             Edit = new RelayCommand(EditData);
+        }
+
+        public PrintSettings GetOldData()
+        {
+            return oldData;
         }
 
         public RelayCommand Delete { get; set; }
