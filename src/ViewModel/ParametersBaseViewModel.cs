@@ -143,7 +143,8 @@ namespace EtiqPro.ViewModel
                 if (!haveErrors)
                 {
                     //copie des fichier si changement du path
-                    if (oldData.DataFolderPath != data.DataFolderPath)
+                    // The data path in use is no change, even when it was stored empty (the default).
+                    if (oldData.DataFolderPath != data.DataFolderPath && data.DataFolderPath != FileHelper.GetDataPath())
                     {
                         // Data goes into an EtiqPro subfolder of the chosen folder, and that
                         // subfolder becomes the stored path. Choosing folder F stores F\EtiqPro.
@@ -167,7 +168,8 @@ namespace EtiqPro.ViewModel
                             FileSystem.CopyDirectory(oldData.DataFolderPath, dest, true);
                         }
                         // Runs whether or not the copy was confirmed. If it was declined, the
-                        // destination folder is not created here.
+                        // destination folder is created here, empty.
+                        Directory.CreateDirectory(dest);
                         DataFolderPath = dest;
                     }
 
