@@ -79,6 +79,8 @@ namespace EtiqPro.Tests
             var rows = _service.DataManager.GetDataRows(new DataList("Vis", "", "select CODE from ARTICLE where FAMILLE = @FAMILLE order by CODE", null), 0, false);
 
             Assert.Equal(new[] { "V1", "V2" }, rows.Rows.Cast<System.Data.DataRow>().Select(o => o["CODE"]));
+            var pairs = _service.DataManager.GetDataRows(new DataList("Paires", "", "select a.CODE, b.CODE from ARTICLE a join ARTICLE b on a.CODE = b.CODE where a.FAMILLE = @FAMILLE order by a.CODE", null), 0, false);
+            Assert.Equal(new[] { "V1 V1", "V2 V2" }, pairs.Rows.Cast<System.Data.DataRow>().Select(o => o["CODE"] + " " + o["CODE 1"]));
             Assert.Contains("Database=" + _database, File.ReadAllText(Path.Combine(OdbcFolder, "odbc.ini")).Replace(" ", ""));
         }
     }

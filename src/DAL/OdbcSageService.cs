@@ -69,7 +69,13 @@ namespace EtiqPro.DAL
                             for (var iCol = 0; iCol < schema.Rows.Count; iCol++)
                             {
                                 var row = schema.Rows[iCol];
-                                var column = new DataColumn(row["ColumnName"].ToString(), (Type)row["DataType"]);
+                                var name = row["ColumnName"].ToString();
+                                // A name met again (a join) is numbered, as in the plain ODBC service
+                                for (var iNum = 1; dtTemp.Columns.Contains(name); iNum++)
+                                {
+                                    name = row["ColumnName"] + " " + iNum;
+                                }
+                                var column = new DataColumn(name, (Type)row["DataType"]);
                                 dtTemp.Columns.Add(column);
                             }
 
