@@ -92,8 +92,9 @@ namespace EtiqPro.Common.Controls
         {
             // Setting base.Text raises TextChanged again. The second pass finds nothing left to
             // remove, so it ends there. The caret stays after the text typed before it.
-            var caret = CaretIndex - (Text.Length - LeaveOnlyAutorisedCaracters(Text).Length);
-            base.Text = LeaveOnlyAutorisedCaracters(Text);
+            var text = LeaveOnlyAutorisedCaracters(Text);
+            var caret = CaretIndex - (Text.Length - text.Length);
+            base.Text = text;
             CaretIndex = Math.Max(caret, 0);
         }
     }
