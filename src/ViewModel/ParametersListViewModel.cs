@@ -166,7 +166,7 @@ namespace EtiqPro.ViewModel
             RaisePropertyChanged("ListParameterType");
           
             // A new parameter starts as text with empty name, description and value.
-            var parameter = new Parameter(String.Empty, String.Empty, (Object)String.Empty, ParameterType.TypeString);
+            var parameter = new Parameter(String.Empty, String.Empty, String.Empty, ParameterType.TypeString);
             Parameter = new ParameterViewModel(this, parameter);
             RaisePropertyChanged("Parameter");
         }

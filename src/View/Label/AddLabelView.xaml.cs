@@ -518,7 +518,7 @@ namespace EtiqPro.View.Label
                 // The editor is a WPF control and may only be read on the UI thread, so the call
                 // is marshalled through the dispatcher. Invoke blocks until the lambda has run,
                 // which is why rtn is already filled when it is returned below.
-                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         if (thermalLabelEditor1.LabelDocument != null)
                         {
@@ -527,7 +527,7 @@ namespace EtiqPro.View.Label
 
                             rtn = tl.GetXmlTemplate();
                         }
-                    }));
+                    });
 
                 // Returns an empty string when no document is loaded. Any exception is also turned
                 // into an empty string, so callers cannot tell a failure from an empty editor.
