@@ -281,14 +281,10 @@ namespace EtiqPro.ViewModel
         /// </summary>
         private void InitDataValidation()
         {
-            List<string> list = new List<string>();
-            _errors["DataType"] = list;
-            list = new List<string>();
-            _errors["Description"] = list;
-            list = new List<string>();
-            _errors["Name"] = list;
-            list = new List<string>();
-            _errors["Value"] = list;
+            _errors["DataType"] = new List<string>();
+            _errors["Description"] = new List<string>();
+            _errors["Name"] = new List<string>();
+            _errors["Value"] = new List<string>();
             RaiseErrorsChanged("Value");
         }
         #endregion

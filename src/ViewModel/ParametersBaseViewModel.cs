@@ -260,8 +260,7 @@ namespace EtiqPro.ViewModel
 
         private void InitDataValidation()
         {
-            List<string> errorsForDataFolderPath = new List<string>();
-            _errors["DataFolderPath"] = errorsForDataFolderPath;
+            _errors["DataFolderPath"] = new List<string>();
         }
         #endregion
     }

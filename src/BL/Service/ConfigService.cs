@@ -31,12 +31,11 @@ namespace EtiqPro.BL.Service
         {
             try
             {
-                BaseConfig config = new BaseConfig
+                return new BaseConfig
                                     {
                                         DataFolderPath = Settings.Default.DataFolderPath,
                                         ResetQty = Settings.Default.ResetQty
                                     };
-                return config;
             }
             catch (Exception)
             {
