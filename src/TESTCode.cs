@@ -39,9 +39,9 @@ namespace EtiqPro
                     FolderPath = @"\\fileserver.example\share\EtiqPro\CSV"
                 };
 
-                var odbedsService = DALFactory.Instance.GetDALService(cfg);
+                var dalService = DALFactory.Instance.GetDALService(cfg);
                 DataService srv = new DataService(bl);
-                srv.Init(odbedsService);
+                srv.Init(dalService);
                 string command = "ArticlesTab.csv";
                 DataList list = new DataList("TEST", "test", command, "");
                 srv.GetDataRows(list);

@@ -363,13 +363,13 @@ namespace EtiqPro.ViewModel
                 // its data source. The earlier lookup prevents duplicates for the same full id.
                 if (tabMessage.TabId.StartsWith("2-5"))
                 {
-                    AddDataListViewModel _result = new AddDataListViewModel(_service, tabMessage.DataSouce);
+                    AddDataListViewModel _result = new AddDataListViewModel(_service, tabMessage.DataList);
                     Tabs.Add(_result);
                     this.SelectedTab = _result; return;
                 }
                 if (tabMessage.TabId.StartsWith("2-6"))
                 {
-                    DataViewModel _result = new DataViewModel(_service, tabMessage.DataSouce);
+                    DataViewModel _result = new DataViewModel(_service, tabMessage.DataList);
                     Tabs.Add(_result);
                     this.SelectedTab = _result; return;
                 }

@@ -101,9 +101,9 @@ namespace Neodynamic.SDK.Printing
         {
             if (imageSettings.ImageFormat != ImageFormat.Tiff)
                 throw new NotSupportedException(imageSettings.ImageFormat.ToString());
-            double inches = Units.Inches(ThermalLabel.UnitType) * dpi;
-            uint width = (uint)Math.Max(1, Math.Round(ThermalLabel.Width * inches));
-            uint height = (uint)Math.Max(1, Math.Round(ThermalLabel.Height * inches));
+            double pixelsPerUnit = Units.Inches(ThermalLabel.UnitType) * dpi;
+            uint width = (uint)Math.Max(1, Math.Round(ThermalLabel.Width * pixelsPerUnit));
+            uint height = (uint)Math.Max(1, Math.Round(ThermalLabel.Height * pixelsPerUnit));
             uint res = (uint)Math.Round(dpi * 100);
             int frames = Merge().Count;
             if (frames == 0)

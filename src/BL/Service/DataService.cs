@@ -138,8 +138,8 @@ namespace EtiqPro.BL.Service
             var table = _dalService.GetDataTable(dataList.Query, _service.ConfigManager.GetParameters(), rowNumber);
             if(table == null)
                 return null;
-            bool found = false;
-            bool found2 = false;
+            bool foundQuantity = false;
+            bool foundCheck = false;
             foreach (DataColumn column in table.Columns)
             {
                 // Names are upper-cased so the QUANTITE and CHECK lookups match regardless of the
@@ -147,16 +147,16 @@ namespace EtiqPro.BL.Service
                 column.ColumnName = column.ColumnName.ToUpper();
                 if (column.ColumnName == "QUANTITE")
                 {
-                    found = true;
+                    foundQuantity = true;
                 }
                 else if (column.ColumnName == "CHECK")
                 {
-                    found2 = true;
+                    foundCheck = true;
                 }
             }
             // A quantity column is guaranteed: added as Int32 defaulting to 0 at position 0 when
             // absent, otherwise converted to Int32.
-            if (!found)
+            if (!foundQuantity)
             {
                 DataColumn dc = new DataColumn("QUANTITE", Type.GetType("System.Int32"));
                 dc.DefaultValue = 0;
@@ -171,7 +171,7 @@ namespace EtiqPro.BL.Service
             {
                 // Any CHECK column coming from the source is discarded and replaced by a Boolean
                 // one defaulting to false, placed first, ahead of QUANTITE.
-                if (found2)
+                if (foundCheck)
                 {
                     table.Columns.Remove("CHECK");
                 }

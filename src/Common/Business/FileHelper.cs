@@ -185,14 +185,14 @@ namespace EtiqPro.Common.Business
 
             try
             {
-                var a = Path.Combine(GetDefaultPath(), FolderDefault, ParamsFile);
-                if (File.Exists(a)) { Microsoft.VisualBasic.FileIO.FileSystem.CopyFile(a, Path.Combine(GetDataPath(), ParamsFile), false); }
+                var defaultFile = Path.Combine(GetDefaultPath(), FolderDefault, ParamsFile);
+                if (File.Exists(defaultFile)) { Microsoft.VisualBasic.FileIO.FileSystem.CopyFile(defaultFile, Path.Combine(GetDataPath(), ParamsFile), false); }
             }
             catch { }
             try
             {
-                var a = Path.Combine(GetDefaultPath(), FolderDefault, DlLabelMapping);
-                if (File.Exists(a)) { Microsoft.VisualBasic.FileIO.FileSystem.CopyFile(a, Path.Combine(GetDataPath(), DlLabelMapping), false); }
+                var defaultFile = Path.Combine(GetDefaultPath(), FolderDefault, DlLabelMapping);
+                if (File.Exists(defaultFile)) { Microsoft.VisualBasic.FileIO.FileSystem.CopyFile(defaultFile, Path.Combine(GetDataPath(), DlLabelMapping), false); }
             }
             catch { }
         }

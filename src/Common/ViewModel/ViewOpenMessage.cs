@@ -6,7 +6,7 @@ namespace EtiqPro.Common.ViewModel
     {
         public string TabId { get; set; }
 
-        public DataList DataSouce { get; set; }
+        public DataList DataList { get; set; }
 
         public Label Label { get; set; }
 
@@ -15,10 +15,10 @@ namespace EtiqPro.Common.ViewModel
             TabId = tabId;
         }
 
-        public ViewOpenMessage(string tabId, DataList dataSource)
+        public ViewOpenMessage(string tabId, DataList dataList)
         {
             TabId = tabId;
-            DataSouce = dataSource;
+            DataList = dataList;
         }
 
         public ViewOpenMessage(string tabId, Label label)
