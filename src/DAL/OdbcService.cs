@@ -217,7 +217,7 @@ namespace EtiqPro.DAL
                                 }
                                 else if (column.DataType == typeof(bool))
                                 {
-                                    type = type = ParameterType.TypeBool;
+                                    type = ParameterType.TypeBool;
                                 }
                                 else if (column.DataType == typeof(DateTime))
                                 {
