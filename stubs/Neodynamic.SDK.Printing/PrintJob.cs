@@ -25,7 +25,7 @@ namespace Neodynamic.SDK.Printing
         public PrinterSettings()
         {
             Communication = new Communication();
-            Dpi = 203;
+            Dpi = Units.DotsPerInch;
         }
 
         public Communication Communication { get; set; }
