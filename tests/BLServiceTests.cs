@@ -11,7 +11,7 @@ using Xunit;
 namespace EtiqPro.Tests
 {
     /// <summary>
-    /// One test a job, through BLService and its managers as the view models use them.
+    /// Rows, data sources, options, printers, data lists and labels through BLService and its managers, as the view models use them.
     /// </summary>
     public class BLServiceTests : TestData
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace EtiqPro.Tests
 {
     /// <summary>
-    /// The rules and error paths the jobs rest on: configuration files, data sources, CSV reading.
+    /// Rules and error paths of the configuration files, data sources and CSV reading.
     /// </summary>
     public class RuleTests : TestData
     {
